@@ -24,6 +24,15 @@ namespace IBApi
 
         internal Stream Stream { get; private set; }
 
+        /// <summary>
+        /// Held while a message is handed on and while the connection closes, so that nothing is
+        /// reported once eDisconnect has returned.
+        /// </summary>
+        internal object SyncRoot
+        {
+            get { return _lock; }
+        }
+
         public void eConnect(string host, int port, int clientId)
         {
             var client = new TcpClient();
@@ -46,20 +55,12 @@ namespace IBApi
             _signal.issueSignal();
         }
 
-        /// <summary>
-        /// Closes the connection; false when it was closed already.
-        /// </summary>
-        internal bool Close()
+        internal void Close()
         {
             lock (_lock)
             {
-                if (!_isConnected)
-                {
-                    return false;
-                }
                 _isConnected = false;
-                _client.Close();
-                return true;
+                _client?.Close();
             }
         }
 

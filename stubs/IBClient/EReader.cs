@@ -71,18 +71,23 @@ namespace IBApi
                     line = _queue.Dequeue();
                 }
 
-                if (line == null)
+                lock (_clientSocket.SyncRoot)
                 {
-                    // closed by TWS, not by the client itself
-                    if (_clientSocket.Close())
+                    // after the client's own eDisconnect nothing is reported
+                    if (!_clientSocket.IsConnected())
+                    {
+                        continue;
+                    }
+                    if (line != null)
+                    {
+                        Dispatch(wrapper, new WireMessage(line));
+                    }
+                    else
                     {
                         wrapper.error(new EndOfStreamException("The connection to TWS was closed."));
                         wrapper.connectionClosed();
+                        _clientSocket.Close();
                     }
-                }
-                else if (_clientSocket.IsConnected())
-                {
-                    Dispatch(wrapper, new WireMessage(line));
                 }
             }
         }
