@@ -1,5 +1,6 @@
 // Replacement of the IB client library: reads TWS's messages on a thread of its own and hands each,
 // when processed, to the matching EWrapper callback.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -40,7 +41,7 @@ namespace IBApi
             catch (IOException)
             {
             }
-            catch (System.ObjectDisposedException)
+            catch (ObjectDisposedException)
             {
             }
             // null stands for the end of the connection

@@ -158,6 +158,7 @@ namespace TwsStandIn
                     break;
                 case "reqAccountSummary":
                     int reqId = m.Int();
+                    // the group: the book has one account
                     m.Text();
                     Dictionary<string, double> figures = Figures();
                     foreach (string tag in m.Text().Split(',').Where(figures.ContainsKey))
