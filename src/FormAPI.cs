@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -20,7 +21,7 @@ namespace IBOrderAPI
         private Dictionary<string, SymData> _dicSymData;
         private SortedList<string, AxAPI> _axAllAccountList;
         private Dictionary<int, APIReplyData> dic_order;
-        private Dictionary<int, AccountMoney> dic_money;
+        private Dictionary<(int reqId, string account), AccountMoney> dic_money;
         private bool _isFuture;
         private bool _isOption;
         private bool _isStock;
@@ -112,7 +113,7 @@ namespace IBOrderAPI
 
             _dicSymData = new Dictionary<string, SymData>();
             dic_order = new Dictionary<int, APIReplyData>();
-            dic_money = new Dictionary<int, AccountMoney>();
+            dic_money = new Dictionary<(int reqId, string account), AccountMoney>();
             AddSymData("STWN", "Singapore-FTSE:Taiwan(富時台灣指數)", 0.25, "SGX", "TWN", EnumAccSymbolType.F);
             AddSymData("SSI", "Singapore-SGX:Nikkei225(日經225指數)", 5, "SGX", "SGXNK", EnumAccSymbolType.F);
             AddSymData("SIN", "Singapore-CNX:Nifty(印度指數)", 0.5, "SGX", "NIFTY", EnumAccSymbolType.F);
@@ -508,7 +509,7 @@ namespace IBOrderAPI
                     if (_axAllAccountList.ContainsKey(companyID.Trim() + userID.Trim()))
                     {
                         AxAPI tmpAPI = _axAllAccountList[companyID.Trim() + userID.Trim()];
-                        tmpAPI._ECS.reqAccountSummary(nextOrderId++, "All", AccountSummaryTags.GetAllTags());
+                        tmpAPI._ECS.reqAccountSummary(Interlocked.Increment(ref nextOrderId) - 1, "All", AccountSummaryTags.GetAllTags());
                     }                 
                 }
                 errMsg = "";
@@ -838,7 +839,7 @@ namespace IBOrderAPI
 
                 if (id > 0)
                 {
-                    if (errorMsg.IndexOf("Warning") > 0)
+                    if (errorMsg.IndexOf("Warning") >= 0)
                     {
                         if (errorMsg != "" && EventAPIAlert != null)
                             EventAPIAlert(this, new EventArgsAPIAlert(OrdermasterAccount, "ID:" + id.ToString() + "　" + errorCode.ToString() + errorMsg, true));
@@ -966,9 +967,9 @@ namespace IBOrderAPI
         {
             try
             {
-                if (!dic_money.ContainsKey(reqId))
+                if (!dic_money.ContainsKey((reqId, account)))
                 {
-                    dic_money[reqId] = new AccountMoney()
+                    dic_money[(reqId, account)] = new AccountMoney()
                     {
                         AccountNo = account,
                         APIName = this.ApiName,
@@ -977,7 +978,7 @@ namespace IBOrderAPI
                     };
                 }
 
-                AccountMoney tmpData = dic_money[reqId];
+                AccountMoney tmpData = dic_money[(reqId, account)];
 
                 switch (tag)
                 {
@@ -1019,9 +1020,9 @@ namespace IBOrderAPI
             AccountMoney tmpData = null;
             try
             {
-                if (dic_money.ContainsKey(reqId))
+                foreach (var singleMoney in dic_money.Where(m => m.Key.reqId == reqId))
                 {
-                    tmpData = dic_money[reqId];
+                    tmpData = singleMoney.Value;
 
                     //接收資料成功
                     EventAPIQueryMoney?.Invoke(this, new EventArgsQueryMoney(this.ApiID, tmpData.AccountNo, tmpData.AccountType, tmpData));
@@ -2053,7 +2054,7 @@ namespace IBOrderAPI
 
                     lock (API)
                     {
-                        API._ECS.placeOrder(nextOrderId++, tmpContract, tmpOrder);
+                        API._ECS.placeOrder(Interlocked.Increment(ref nextOrderId) - 1, tmpContract, tmpOrder);
                     }
 
                     ReturnBool = true;
@@ -2162,6 +2163,8 @@ namespace IBOrderAPI
                             case EnumOrderCondition.FOK:
                             case EnumOrderCondition.S3:
                                 tmpOrder.Tif = "FOK"; break;
+                            case EnumOrderCondition.IOC:
+                                tmpOrder.Tif = "IOC"; break;
                             case EnumOrderCondition.ROD:
                                 tmpOrder.Tif = "DAY"; break;
                             case EnumOrderCondition.S5:
@@ -2179,7 +2182,7 @@ namespace IBOrderAPI
 
                     lock (API)
                     {
-                        API._ECS.placeOrder(nextOrderId++, tmpContract, tmpOrder);
+                        API._ECS.placeOrder(Interlocked.Increment(ref nextOrderId) - 1, tmpContract, tmpOrder);
                     }
 
                     ReturnBool = true;
@@ -2210,6 +2213,10 @@ namespace IBOrderAPI
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                IB_logfile.Close();
             }
             base.Dispose(disposing);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using IBApi;
 using OrderMaster.ClassLib;
 using Xunit;
 
@@ -114,6 +115,14 @@ namespace IBOrderAPI.Tests
             AccountMoney money = Events.WaitFor<EventArgsQueryMoney>(e => true).AccountMoney;
             Assert.Equal(new[] { Account, "USD", "100,038.00", "100,038.00", "100,000.00", "903.00", "903.00", "99,135.00" },
                 new[] { money.AccountNo, money.Currency, money.AllEquity, money.TodayMoney, money.PrevDayMoney, money.OriMargin, money.MantMargin, money.FreeMargin });
+
+            // a summary of several managed accounts gives each account its own record
+            Events.Clear();
+            EWrapper wrapper = Form;
+            wrapper.accountSummary(99, "DU200", "NetLiquidation", "5", "USD");
+            wrapper.accountSummary(99, Account, "NetLiquidation", "7", "USD");
+            wrapper.accountSummaryEnd(99);
+            Assert.Equal(new[] { Account + " 7.00", "DU200 5.00" }, Events.All<EventArgsQueryMoney>().Select(e => e.AccountNo + " " + e.AccountMoney.AllEquity).OrderBy(s => s));
         }
     }
 }
