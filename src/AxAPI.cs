@@ -16,9 +16,9 @@ namespace IBOrderAPI
         public string AccountNo { get; set; }
         public string FamilyDocument { get; set; }
 
-        public EClientSocket _ECS { get; set; }
-        public EReaderSignal _ERS { get; set; }
-        public EReader _RD { get; set; }
+        public EClientSocket ClientSocket { get; set; }
+        public EReaderSignal ReaderSignal { get; set; }
+        public EReader Reader { get; set; }
         public bool IsConnecting { get; set; }
         public bool IsLogin { get; set; }
         public string ResultMsg { get; set; }
@@ -29,15 +29,15 @@ namespace IBOrderAPI
         #endregion
 
         #region 初始化
-        public AxAPI(string ip, string port, string accountno, string familydoc, EClientSocket ECS, EReaderSignal ERS, EReader RD)
+        public AxAPI(string ip, string port, string accountno, string familydoc, EClientSocket clientSocket, EReaderSignal readerSignal, EReader reader)
         {
             IP = ip;
             Port = port;
             AccountNo = accountno;
             FamilyDocument = familydoc;
-            _ECS = ECS;
-            _ERS = ERS;
-            _RD = RD;
+            ClientSocket = clientSocket;
+            ReaderSignal = readerSignal;
+            Reader = reader;
             IsConnecting = false;
             IsLogin = false;
             // Starts empty rather than null so callers can read or append without a null check;

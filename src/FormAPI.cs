@@ -313,8 +313,8 @@ namespace IBOrderAPI
             _prevErrMsg = "";
             foreach (var singleAccount in _axAllAccountList.Values)
             {
-                if (singleAccount._ECS.IsConnected())
-                    singleAccount._ECS.eDisconnect(true);
+                if (singleAccount.ClientSocket.IsConnected())
+                    singleAccount.ClientSocket.eDisconnect(true);
             }
             _axAllAccountList.Clear();
             dic_order.Clear();
@@ -357,7 +357,7 @@ namespace IBOrderAPI
             else
                 nowAPI = _axAllAccountList[host + port];
 
-            if (nowAPI._ECS.IsConnected())
+            if (nowAPI.ClientSocket.IsConnected())
             {
                 nowAPI.IsConnecting = false;
                 nowAPI.IsLogin = true;
@@ -371,15 +371,15 @@ namespace IBOrderAPI
             try
             {
                 int portNo = int.Parse(port.Trim());
-                nowAPI._ECS.eConnect(host, portNo, clientID);
-                nowAPI._RD = new EReader(nowAPI._ECS, nowAPI._ERS);
-                nowAPI._RD.Start();
+                nowAPI.ClientSocket.eConnect(host, portNo, clientID);
+                nowAPI.Reader = new EReader(nowAPI.ClientSocket, nowAPI.ReaderSignal);
+                nowAPI.Reader.Start();
                 new Thread(() =>
                 {
-                    while (nowAPI._ECS.IsConnected())
+                    while (nowAPI.ClientSocket.IsConnected())
                     {
-                        nowAPI._ERS.waitForSignal();
-                        nowAPI._RD.processMsgs();
+                        nowAPI.ReaderSignal.waitForSignal();
+                        nowAPI.Reader.processMsgs();
                     }
                 }) { IsBackground = true }.Start();
 
@@ -408,8 +408,8 @@ namespace IBOrderAPI
         {
             foreach (var singleAccount in _axAllAccountList.Values)
             {
-                if (singleAccount._ECS.IsConnected())
-                    singleAccount._ECS.eDisconnect(true);
+                if (singleAccount.ClientSocket.IsConnected())
+                    singleAccount.ClientSocket.eDisconnect(true);
             }
             _axAllAccountList.Clear();
             EventAPIResetLogin?.Invoke(this, new EventArgsResetLogin(this.ApiName, this.CheckLogin()));
@@ -431,10 +431,10 @@ namespace IBOrderAPI
                         {
                             if (!singleAccount.IsReceiveReply) continue;
 
-                            if (singleAccount._ECS != null && singleAccount._ECS.IsConnected())
+                            if (singleAccount.ClientSocket != null && singleAccount.ClientSocket.IsConnected())
                             {
-                                singleAccount._ECS.reqCompletedOrders(false);
-                                singleAccount._ECS.reqAllOpenOrders();
+                                singleAccount.ClientSocket.reqCompletedOrders(false);
+                                singleAccount.ClientSocket.reqAllOpenOrders();
                                 singleAccount.IsConnectReply = true;
                             }
                             else
@@ -485,8 +485,8 @@ namespace IBOrderAPI
                     if (_axAllAccountList.ContainsKey(companyID.Trim() + userID.Trim()))
                     {
                         AxAPI tmpAPI = _axAllAccountList[companyID.Trim() + userID.Trim()];
-                        tmpAPI._ECS.reqPositions();     
-                        tmpAPI._ECS.cancelPositions();
+                        tmpAPI.ClientSocket.reqPositions();     
+                        tmpAPI.ClientSocket.cancelPositions();
                     }                    
                 }
                 errMsg = "";
@@ -509,7 +509,7 @@ namespace IBOrderAPI
                     if (_axAllAccountList.ContainsKey(companyID.Trim() + userID.Trim()))
                     {
                         AxAPI tmpAPI = _axAllAccountList[companyID.Trim() + userID.Trim()];
-                        tmpAPI._ECS.reqAccountSummary(Interlocked.Increment(ref nextOrderId) - 1, "All", AccountSummaryTags.GetAllTags());
+                        tmpAPI.ClientSocket.reqAccountSummary(Interlocked.Increment(ref nextOrderId) - 1, "All", AccountSummaryTags.GetAllTags());
                     }                 
                 }
                 errMsg = "";
@@ -1033,7 +1033,7 @@ namespace IBOrderAPI
                         {
                             if (singleAccount.AccountNo == tmpData.AccountNo)
                             {
-                                singleAccount._ECS.cancelAccountSummary(reqId);
+                                singleAccount.ClientSocket.cancelAccountSummary(reqId);
                                 break;
                             }
                         }
@@ -2054,7 +2054,7 @@ namespace IBOrderAPI
 
                     lock (API)
                     {
-                        API._ECS.placeOrder(Interlocked.Increment(ref nextOrderId) - 1, tmpContract, tmpOrder);
+                        API.ClientSocket.placeOrder(Interlocked.Increment(ref nextOrderId) - 1, tmpContract, tmpOrder);
                     }
 
                     ReturnBool = true;
@@ -2182,7 +2182,7 @@ namespace IBOrderAPI
 
                     lock (API)
                     {
-                        API._ECS.placeOrder(Interlocked.Increment(ref nextOrderId) - 1, tmpContract, tmpOrder);
+                        API.ClientSocket.placeOrder(Interlocked.Increment(ref nextOrderId) - 1, tmpContract, tmpOrder);
                     }
 
                     ReturnBool = true;
