@@ -788,7 +788,7 @@ namespace IBOrderAPI
             else
             {
                 //登入異常
-                if (e.GetType().FullName.ToString().CompareTo("System.IO.EndOfStreamException") == 0)
+                if (e.GetType().FullName.CompareTo("System.IO.EndOfStreamException") == 0)
                 {
                     _axAllAccountList.Values[0].IsConnecting = false;
                     _axAllAccountList.Values[0].IsLogin = false;
@@ -1364,8 +1364,7 @@ namespace IBOrderAPI
                 }
 
                 APIReplyData tmpData = new APIReplyData();
-                string tmpDate = orderState.CompletedTime.Split('-')[0];
-                tmpData.OrderDate = tmpDate;
+                tmpData.OrderDate = orderState.CompletedTime.Split('-')[0];
                 if (orderState.CompletedTime.Split('-').Length > 1)
                 {
                     string TmpTime = orderState.CompletedTime.Split('-')[1].Split(' ')[0];
@@ -1727,7 +1726,7 @@ namespace IBOrderAPI
         public void securityDefinitionOptionParameter(int reqId, string exchange, int underlyingConId, string tradingClass, string multiplier, HashSet<string> expirations, HashSet<double> strikes)
         {
             IB_logfile.WriteLine(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff") + " Security Definition Option Parameter. Reqest: {0}, Exchange: {1}, Undrelying contract id: {2}, Trading class: {3}, Multiplier: {4}, Expirations: {5}, Strikes: {6}",
-                new object[] { reqId, exchange, underlyingConId, tradingClass, multiplier, string.Join(", ", expirations), string.Join(", ", strikes) });
+                reqId, exchange, underlyingConId, tradingClass, multiplier, string.Join(", ", expirations), string.Join(", ", strikes));
             IB_logfile.Flush();
         }
 
@@ -1940,9 +1939,8 @@ namespace IBOrderAPI
         #region  ─────── IB  下單大師 API 介面函式規格 ───────
         public bool OrderFuture(long orderID, string companyID, string accountNo, string userID, string symID, DateTime orderMonth, int orderPosition, bool isMarket, double orderPrice, EnumOrderType orderType, EnumOrderCondition orderCondition, bool isDayTrade, string signID, out string errMsg)
         {
-            bool ReturnBool = false;
             errMsg = "";
-            return ReturnBool;
+            return false;
         }
 
         public bool CancelFuture(long oriOrderID, string companyID, string accountNo, string oriOrderNo, int cancelQty, string symID, out string errMsg)
@@ -1959,10 +1957,8 @@ namespace IBOrderAPI
 
         public bool OrderOption(long orderID, string companyID, string accountNo, string userID, string symID, DateTime orderMonth, double optionPrice, bool isCall, int orderPosition, bool isMarket, double orderPrice, EnumOrderType orderType, EnumOrderCondition orderCondition, out string errMsg)
         {
-            bool ReturnBool = false;
             errMsg = "";
-
-            return ReturnBool;
+            return false;
         }
 
         public bool OrderOption2(long orderID, string companyID, string accountNo, string userID, string symID, DateTime orderMonth1, double optionPrice1, bool isCall1, bool isBuy1, DateTime orderMonth2, double optionPrice2, bool isCall2, bool isBuy2, int orderPosition, bool isMarket, double orderPrice, EnumOrderType orderType, EnumOrderCondition orderCondition, out string errMsg)
